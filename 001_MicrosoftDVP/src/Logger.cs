@@ -120,7 +120,7 @@ namespace Microsoft.DVP
             
             Trace.WriteLine(string.Format(Utilities.GetFormatProvider(), "HResult: 0x{0:X}\n", ex.HResult));
 
-            Trace.WriteLine(Utilities.GetFormatProvider(), "Stack:");
+            Trace.WriteLine("Stack:");
             Trace.Indent();
             Trace.Indent();
 
