@@ -14,13 +14,6 @@ namespace Microsoft.DVP.UnitTests
             return (XmlElement)xDoc.AppendChild(xDoc.CreateElement("Root"));
         }
 
-        private static string WriteTempFile(string Content)
-        {
-            string FilePath = Path.GetTempFileName();
-            File.WriteAllText(FilePath, Content);
-            return FilePath;
-        }
-
         [Fact]
         public void StringHelpersKeepNullAndStripQuotes()
         {
@@ -64,7 +57,8 @@ namespace Microsoft.DVP.UnitTests
         [Fact]
         public void LoadingStripsNamespacesAndImportAttachesTheRootElement()
         {
-            string FilePath = WriteTempFile("<?xml version=\"1.0\"?><!-- c --><a:Outer xmlns:a=\"urn:a\" a:Key=\"1\"><a:Inner>text</a:Inner></a:Outer>");
+            string FilePath = Path.GetTempFileName();
+            File.WriteAllText(FilePath, "<?xml version=\"1.0\"?><!-- c --><a:Outer xmlns:a=\"urn:a\" a:Key=\"1\"><a:Inner>text</a:Inner></a:Outer>");
 
             XmlDocument xStripped = Utilities.LoadXmlDocumentStrippingNamespaces(FilePath);
             XmlElement xRoot = NewRoot();

@@ -18,6 +18,9 @@ namespace Microsoft.DVP.DCVT
             this.Description = Description;
         }
 
+        /// <summary>
+        /// Writes the requirement as a Requirement element
+        /// </summary>
         internal void WriteTo(XmlElement xParent)
         {
             XmlElement xRequirement = Utilities.CreateXmlElement(xParent, "Requirement");
@@ -52,6 +55,9 @@ namespace Microsoft.DVP.DCVT
             return NewTestcase;
         }
 
+        /// <summary>
+        /// Writes the test as a Test element holding its test cases
+        /// </summary>
         internal void WriteTo(XmlElement xParent)
         {
             XmlElement xTest = Utilities.CreateXmlElement(xParent, "Test");
@@ -75,6 +81,9 @@ namespace Microsoft.DVP.DCVT
         private readonly string Description;
         private readonly List<Message> Entries = new List<Message>();
 
+        /// <summary>
+        /// Creates a test case
+        /// </summary>
         /// <param name="TestedRequirement">Requirement that the test case checks, or null</param>
         /// <param name="Name">Test case name</param>
         /// <param name="Description">Test case description</param>
@@ -117,6 +126,9 @@ namespace Microsoft.DVP.DCVT
             Entries.Add(Entry);
         }
 
+        /// <summary>
+        /// Writes the test case as a Testcase element, naming its requirement where it has one, and holding its entries
+        /// </summary>
         internal void WriteTo(XmlElement xParent)
         {
             XmlElement xTestcase = Utilities.CreateXmlElement(xParent, "Testcase");
@@ -199,8 +211,8 @@ namespace Microsoft.DVP.DCVT
     /// </summary>
     public class MessageParameter
     {
-        public string Name { get; private set; }
-        public object Value { get; private set; }
+        internal readonly string Name;
+        internal readonly object Value;
 
         public MessageParameter(string Name, object Value)
         {
