@@ -34,7 +34,8 @@ namespace Microsoft.DVP
 
         internal static XmlDocument LoadEncryptedXmlDocument(string FilePath)
         {
-            return LoadEncryptedXmlDocument(System.IO.File.OpenRead(FilePath));
+            using System.IO.Stream sEncryptedFile = System.IO.File.OpenRead(FilePath);
+            return LoadEncryptedXmlDocument(sEncryptedFile);
         }
     }
 }

@@ -115,7 +115,7 @@ namespace Microsoft.DVP
 
             if (String.IsNullOrEmpty(s)) { return Guid.Empty; }
 
-            return GetMD5HashFromBytes(Encoding.ASCII.GetBytes(s));
+            return GetMD5HashFromBytes(Encoding.UTF8.GetBytes(s));
         }
         #endregion md5 hash functions
 
@@ -319,17 +319,17 @@ namespace Microsoft.DVP
             //
             // The XSLT itself
             // 
-            XmlReader xrTransformationSource = XmlReader.Create(new MemoryStream(Encoding.Unicode.GetBytes(GeneratedXSLTDocument)));
+            using XmlReader xrTransformationSource = XmlReader.Create(new MemoryStream(Encoding.Unicode.GetBytes(GeneratedXSLTDocument)));
 
             //
             // Writer for the transformation output
             // 
-            XmlWriter xwXSLTransformation = XmlWriter.Create(sbTransformationResult);
+            using XmlWriter xwXSLTransformation = XmlWriter.Create(sbTransformationResult);
             
             //
             // The source document we apply the XSLT transformation against
             // 
-            XmlReader xrXmlSourceDocument = XmlReader.Create(System.IO.File.OpenRead(XmlFilePath));
+            using XmlReader xrXmlSourceDocument = XmlReader.Create(System.IO.File.OpenRead(XmlFilePath), new XmlReaderSettings { CloseInput = true });
 
             //
             // Load our transformation

@@ -31,6 +31,9 @@ namespace Microsoft.DVP.UnitTests
                 Log.SelectNodes("//Failure/Text").Cast<XmlNode>().Select(x => x.InnerText));
             Assert.Equal("WebBrowser.EdgeDefault", Log.SelectSingleNode("//Testcase[Failure]/@Requirement").Value);
             Assert.Contains("[Info]: Running the Web Browser Configuration test", File.ReadAllText(Path.ChangeExtension(LogFile, ".trace.log")));
+            using (FileStream Exclusive = File.Open(Path.Combine(AppContext.BaseDirectory, "Config", "BrowserSettings.xml"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+            }
         }
 
         [Fact]

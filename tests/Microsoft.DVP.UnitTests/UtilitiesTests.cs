@@ -68,6 +68,9 @@ namespace Microsoft.DVP.UnitTests
             Assert.Equal("1", xStripped.DocumentElement.GetAttribute("Key"));
             Assert.Same(xRoot, xImported.ParentNode);
             Assert.Equal("Root/a:Outer/", Utilities.GetXmlNodePath(xImported));
+            using (FileStream Exclusive = File.Open(FilePath, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+            }
         }
 
         [Fact]
