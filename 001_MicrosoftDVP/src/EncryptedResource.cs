@@ -34,8 +34,10 @@ namespace Microsoft.DVP
 
         internal static XmlDocument LoadEncryptedXmlDocument(string FilePath)
         {
-            using System.IO.Stream sEncryptedFile = System.IO.File.OpenRead(FilePath);
-            return LoadEncryptedXmlDocument(sEncryptedFile);
+            using (System.IO.Stream sEncryptedFile = System.IO.File.OpenRead(FilePath))
+            {
+                return LoadEncryptedXmlDocument(sEncryptedFile);
+            }
         }
     }
 }
