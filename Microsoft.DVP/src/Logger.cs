@@ -81,10 +81,9 @@ namespace Microsoft.DVP
         {
             string LogFilePrefix = string.Format(Utilities.GetFormatProvider(),"[{0}:{1}]",Path.GetFileName(sourceFilePath), sourceLineNumber).PadRight(30,' ') +
                                    string.Format(Utilities.GetFormatProvider(), "[{0}]: " ,logLevel).PadLeft(12,' ');                  
-            string LogString2 = LogFilePrefix + LogString;         
 
             if (logLevel != LogLevel.Debug) {
-                Trace.WriteLine(LogString2);
+                Trace.WriteLine(LogFilePrefix + LogString);
             }
         }
 

@@ -357,14 +357,10 @@ namespace Microsoft.DVP
        /// <returns></returns>
        internal static XmlElement ImportAndAttachedXmlDocument(XmlElement xParent, string PathToXmlDocument)
        {
-           XmlElement xResultElement = null;
-
            using (Stream sDocumentStream = System.IO.File.OpenRead(PathToXmlDocument))
            {
-               xResultElement = ImportAndAttachedXmlDocument(xParent, sDocumentStream);
+               return ImportAndAttachedXmlDocument(xParent, sDocumentStream);
            }
-
-           return xResultElement;
        }
 
        /// <summary>
