@@ -439,7 +439,7 @@ namespace Microsoft.DVP.DeviceConfiguration.Tests
             isYandexRegion = false;
 
             // YandexLCIDs is a comma-separated list of hexadecimal LCIDs; for example "0419"
-            // parses to 1049. A blank entry or a non-hex entry throws FormatException. The system
+            // parses to 1049. A blank or non-hex entry throws and stops the run. The system
             // counts as a Yandex region if any installed MUI language matches any listed LCID.
             foreach (string LcidString in RuntimeConfig.GetTestConfigSettingAsString("YandexLCIDs").Split(new char[] { ',' }))
             {
